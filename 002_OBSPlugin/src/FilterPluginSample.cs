@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.IO;
+using System.Windows.Controls;
+using Yukarinette;
+using OBSWebsocketDotNet;
+
+namespace OBSPlugin
+{
+	/// <summary>
+	/// Plugin that reloads the keyword table whenever the CSVLoaded setting is false, then switches
+	/// to the first matching scene.
+	/// </summary>
+	public class FilterPluginSample : IYukarinetteFilterInterface
+	{
+		protected OBSWebsocket _obs;
+		private static List<SoundDataList> soundDataList = new List<SoundDataList>();
+		private SettingPanel _SettingPanel;
+
+		public FilterPluginSample() : base()
+		{
+			_SettingPanel = new SettingPanel();
+			// Forces the first Filtering call to read the CSV, even if a previous session saved
+			// CSVLoaded as true.
+			Properties.Settings.Default.CSVLoaded = false;
+			Properties.Settings.Default.Save();
+			_obs = new OBSWebsocket();
+			_obs.Connected += onConnect;
+			_obs.Disconnected += onDisconnect;
+			// Connection attempts give up after 5 seconds.
+			_obs.WSTimeout = new TimeSpan(0,0,5);
+			_obs.Connect("ws://127.0.0.1:4444", Properties.Settings.Default.OBSPass);
+		}
+
+		public override string Name
+		{
+			get
+			{
+				return "OBS連携プラグイン";
+			}
+		}
+		
+		public override UserControl GetSettingUserControl()
+		{
+			return _SettingPanel; // nullで設定パネル表示可能かどうかが判定されるので注意
+		}
+		
+		// スクリプト処理部
+		public override YukarinetteFilterPluginResult Filtering(string text, YukarinetteWordDetailData[] words)
+		{
+			YukarinetteFilterPluginResult result = new YukarinetteFilterPluginResult();
+			if (!Properties.Settings.Default.CSVLoaded) { //CSV読込
+				soundDataList.Clear();
+				try
+				{
+					using (StreamReader sr = new StreamReader(Properties.Settings.Default.CSVFileName, Encoding.GetEncoding("Shift_JIS")))
+					{
+						while (!sr.EndOfStream)
+						{
+							var line = sr.ReadLine();
+							// Spaces are stripped everywhere, so a keyword or scene name
+							// containing a space can never match its original text.
+							var lineitem = line.Replace(" ", "").Replace("\"", "").Split(',').ToList();
+							while (lineitem.Count < 6) lineitem.Add("");
+							var exdata = new SoundDataList();
+							exdata.RunMode = 0;
+							if (lineitem[0].Trim() == "完全") exdata.RunMode = 1;
+							if (lineitem[0].Trim() == "一部") exdata.RunMode = 2;
+							exdata.Keyword = lineitem[1];
+							exdata.Schene = lineitem[2];
+							// A non-numeric delay leaves Latency at 0, meaning no wait.
+							int.TryParse(lineitem[3], out exdata.Latency);
+							exdata.ReplaceMode = 0;
+							if (lineitem[4].Trim() == "1") exdata.ReplaceMode = 1;
+							if (lineitem[4].Trim() == "2") exdata.ReplaceMode = 2;
+							exdata.ReplaceKeyword = lineitem[5];
+							soundDataList.Add(exdata);
+						}
+					}
+				}
+				catch (Exception )
+				{
+				}
+				// Set even when reading fails, so a missing file is not retried until a setting
+				// changes.
+				Properties.Settings.Default.CSVLoaded = true;
+			}
+			if (!_obs.IsConnected) { //再接続
+				_obs.Connect("ws://127.0.0.1:4444", Properties.Settings.Default.OBSPass);
+			}
+			
+			result.Type = YukarinetteFilterPluginResult.FilterResultType.Text;
+			var resultText = text;
+			lock (soundDataList)
+			{
+				//音声テーブル順次検索
+				try
+				{
+					foreach (var filabat in soundDataList)
+					{
+						if (filabat.RunMode == 0) continue;
+						// Mode 1 needs the whole text to equal the trimmed keyword; mode 2 needs
+						// the keyword anywhere in it. An empty mode-2 keyword matches every text.
+						if (filabat.RunMode == 1 && resultText == filabat.Keyword.TrimStart().TrimEnd() || filabat.RunMode == 2 && resultText.IndexOf(filabat.Keyword) >= 0)
+						{
+							//シーン切替
+							try
+							{
+								// A negative latency waits before switching; a positive one waits
+								// after it.
+								if (filabat.Latency < 0) Thread.Sleep(-filabat.Latency); //遅延
+								_obs.SetCurrentScene(filabat.Schene);
+							}
+							catch //キーワード検索終了
+							{
+								// A failed scene switch stops the search and returns the text
+								// unchanged.
+								break;
+							}
+							//終了判定
+							if (filabat.ReplaceMode <= 0) break;
+							if (filabat.Latency > 0) Thread.Sleep(filabat.Latency); //遅延
+							if (filabat.ReplaceMode == 1) resultText = filabat.ReplaceKeyword; //属性変更
+							if (filabat.ReplaceMode == 2) {
+								resultText = "";
+							}
+							break;
+						}
+					}
+				}
+				catch
+				{
+				}
+			}
+			result.Text = resultText;
+			return result;
+		}
+		
+		private void onConnect(object sender, EventArgs e) { //接続
+		}
+
+		private void onDisconnect(object sender, EventArgs e) { //切断
+		}
+
+	}
+}
