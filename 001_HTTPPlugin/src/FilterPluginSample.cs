@@ -70,7 +70,6 @@ namespace HTTPPlugin
                     soundDataList.Clear();
                     try
                     {
-                        dtUpdate = dtBackUpdate;
                         StreamReader sr = new System.IO.StreamReader(HTTPPlugin.Properties.Settings.Default.CSVFileName, Encoding.GetEncoding("Shift_JIS"));
                         while (sr.EndOfStream == false)
                         {

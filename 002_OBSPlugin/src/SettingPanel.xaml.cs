@@ -52,10 +52,10 @@ namespace OBSPlugin
 		}
 
 		/// <summary>
-		/// Runs on text input, so the password is saved as typed; the new value is used only when a
-		/// connection is next attempted.
+		/// Runs on each change of the password, so the password is saved as typed; the new value is
+		/// used only when a connection is next attempted.
 		/// </summary>
-		private void OBSPass_TextInput(object sender, System.Windows.Input.TextCompositionEventArgs e)
+		private void OBSPass_TextInput(object sender, RoutedEventArgs e)
 		{
 			Properties.Settings.Default.OBSPass = OBSPass.Password;
 			Properties.Settings.Default.CSVLoaded = false;
