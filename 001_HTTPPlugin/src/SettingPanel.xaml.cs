@@ -54,9 +54,9 @@ namespace HTTPPlugin
                 };
                 p.Start();
             }
-            catch
+            catch (Exception ex)
             {
-
+                LogText.Text = "[ERROR] エディタ起動失敗 " + ex.Message;
             }
 
         }

@@ -32,7 +32,14 @@ namespace OBSPlugin
 			_obs.Disconnected += onDisconnect;
 			// Connection attempts give up after 5 seconds.
 			_obs.WSTimeout = new TimeSpan(0,0,5);
-			_obs.Connect("ws://127.0.0.1:4444", Properties.Settings.Default.OBSPass);
+			try
+			{
+				_obs.Connect("ws://127.0.0.1:4444", Properties.Settings.Default.OBSPass);
+			}
+			catch
+			{
+				// A refused password must not stop the plug-in from loading; Filtering connects again.
+			}
 		}
 
 		public override string Name
@@ -61,8 +68,8 @@ namespace OBSPlugin
 						while (!sr.EndOfStream)
 						{
 							var line = sr.ReadLine();
-							// Spaces are stripped everywhere, so a keyword or scene name
-							// containing a space can never match its original text.
+							// Spaces are stripped everywhere but inside the scene name, which
+							// OBS must be sent as it is named.
 							var lineitem = line.Replace(" ", "").Replace("\"", "").Split(',').ToList();
 							while (lineitem.Count < 6) lineitem.Add("");
 							var exdata = new SoundDataList();
@@ -70,7 +77,7 @@ namespace OBSPlugin
 							if (lineitem[0].Trim() == "完全") exdata.RunMode = 1;
 							if (lineitem[0].Trim() == "一部") exdata.RunMode = 2;
 							exdata.Keyword = lineitem[1];
-							exdata.Schene = lineitem[2];
+							exdata.Schene = (line.Replace("\"", "").Split(',').ElementAtOrDefault(2) ?? "").Trim(' ');
 							// A non-numeric delay leaves Latency at 0, meaning no wait.
 							int.TryParse(lineitem[3], out exdata.Latency);
 							exdata.ReplaceMode = 0;
@@ -89,7 +96,14 @@ namespace OBSPlugin
 				Properties.Settings.Default.CSVLoaded = true;
 			}
 			if (!_obs.IsConnected) { //再接続
-				_obs.Connect("ws://127.0.0.1:4444", Properties.Settings.Default.OBSPass);
+				try
+				{
+					_obs.Connect("ws://127.0.0.1:4444", Properties.Settings.Default.OBSPass);
+				}
+				catch
+				{
+					// A refused password leaves the plug-in disconnected; the next text tries again.
+				}
 			}
 			
 			result.Type = YukarinetteFilterPluginResult.FilterResultType.Text;
@@ -120,9 +134,9 @@ namespace OBSPlugin
 								// unchanged.
 								break;
 							}
+							if (filabat.Latency > 0) Thread.Sleep(filabat.Latency); //遅延
 							//終了判定
 							if (filabat.ReplaceMode <= 0) break;
-							if (filabat.Latency > 0) Thread.Sleep(filabat.Latency); //遅延
 							if (filabat.ReplaceMode == 1) resultText = filabat.ReplaceKeyword; //属性変更
 							if (filabat.ReplaceMode == 2) {
 								resultText = "";
