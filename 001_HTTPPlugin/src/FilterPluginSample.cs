@@ -87,23 +87,23 @@ namespace HTTPPlugin
                             // loaded total.
                             if (values[1] != "")
                             {
-                                SoundDataList list = new SoundDataList();
-                                list.RunMode = 0;
+                                SoundDataList soundData = new SoundDataList();
+                                soundData.RunMode = 0;
                                 // Only "完全" (full match, 1) and "一部" (partial match, 2) are
                                 // recognized. Any other mode stays 0, and the row never fires.
-                                if (values[0].Trim() == "完全") { list.RunMode = 1; }
-                                if (values[0].Trim() == "一部") { list.RunMode = 2; }
-                                list.Keyword = values[1];
-                                list.URL = values[2];
+                                if (values[0].Trim() == "完全") { soundData.RunMode = 1; }
+                                if (values[0].Trim() == "一部") { soundData.RunMode = 2; }
+                                soundData.Keyword = values[1];
+                                soundData.URL = values[2];
                                 // A missing or non-numeric latency leaves 0, meaning no wait.
-                                int.TryParse(values[3], out list.Latency);
-                                list.ReplaceMode = 0;
+                                int.TryParse(values[3], out soundData.Latency);
+                                soundData.ReplaceMode = 0;
                                 // Replace modes are 1 (use ReplaceKeyword) and 2 (clear the text).
                                 // Any other value keeps the text.
-                                if (values[4].Trim() == "1") { list.ReplaceMode = 1; }
-                                if (values[4].Trim() == "2") { list.ReplaceMode = 2; }
-                                list.ReplaceKeyword = values[5];
-                                soundDataList.Add(list);
+                                if (values[4].Trim() == "1") { soundData.ReplaceMode = 1; }
+                                if (values[4].Trim() == "2") { soundData.ReplaceMode = 2; }
+                                soundData.ReplaceKeyword = values[5];
+                                soundDataList.Add(soundData);
                             }
                         }
                         sr.Close();
@@ -143,31 +143,31 @@ namespace HTTPPlugin
                 {
                     try
                     {
-                        foreach (SoundDataList list in soundDataList)
+                        foreach (SoundDataList soundData in soundDataList)
                         {
                             // Counts kept rows, not file lines, so the number shown in the log can
                             // differ from the CSV line when rows were skipped.
                             index++;
-                            if (list.RunMode != 0)
+                            if (soundData.RunMode != 0)
                             {
                                 // A full match compares against the keyword trimmed at both ends.
                                 // A partial match only needs the keyword to appear anywhere in the
                                 // text.
-                                if ((list.RunMode == 1 && ttstext == list.Keyword.TrimStart().TrimEnd()) || (list.RunMode == 2 && ttstext.IndexOf(list.Keyword) >= 0))
+                                if ((soundData.RunMode == 1 && ttstext == soundData.Keyword.TrimStart().TrimEnd()) || (soundData.RunMode == 2 && ttstext.IndexOf(soundData.Keyword) >= 0))
                                 {
                                     try
                                     {
                                         //処理前 遅延処理
-                                        if (list.Latency < 0)
+                                        if (soundData.Latency < 0)
                                         {
                                             // A negative latency waits before the request. For
                                             // example, -500 sleeps 500 ms and then sends.
-                                            Thread.Sleep(-list.Latency);
+                                            Thread.Sleep(-soundData.Latency);
                                         }
                                         //請求送信
                                         using (HttpRequestMessage hreq = new HttpRequestMessage())
                                         {
-                                            string srcurl = list.URL;
+                                            string srcurl = soundData.URL;
                                             // The [text] placeholder receives the recognized text
                                             // percent-encoded. For example, "a b" becomes "a%20b".
                                             srcurl = srcurl.Replace("[text]", Uri.EscapeDataString(ttstext));
@@ -194,21 +194,21 @@ namespace HTTPPlugin
                                     }
 
                                     //処理後 遅延処理
-                                    if (list.Latency > 0)
+                                    if (soundData.Latency > 0)
                                     {
                                         // A positive latency waits after the response. For
                                         // example, 300 sleeps 300 ms.
-                                        Thread.Sleep(list.Latency);
+                                        Thread.Sleep(soundData.Latency);
                                     }
 
                                     //文章置換/消去
-                                    if (list.ReplaceMode > 0)
+                                    if (soundData.ReplaceMode > 0)
                                     {
-                                        if (list.ReplaceMode == 1)
+                                        if (soundData.ReplaceMode == 1)
                                         {
-                                            ttstext = list.ReplaceKeyword;
+                                            ttstext = soundData.ReplaceKeyword;
                                         }
-                                        if (list.ReplaceMode == 2)
+                                        if (soundData.ReplaceMode == 2)
                                         {
                                             ttstext = "";
                                         }

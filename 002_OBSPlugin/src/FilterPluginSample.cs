@@ -72,19 +72,19 @@ namespace OBSPlugin
 							// OBS must be sent as it is named.
 							var lineitem = line.Replace(" ", "").Replace("\"", "").Split(',').ToList();
 							while (lineitem.Count < 6) lineitem.Add("");
-							var exdata = new SoundDataList();
-							exdata.RunMode = 0;
-							if (lineitem[0].Trim() == "完全") exdata.RunMode = 1;
-							if (lineitem[0].Trim() == "一部") exdata.RunMode = 2;
-							exdata.Keyword = lineitem[1];
-							exdata.Schene = (line.Replace("\"", "").Split(',').ElementAtOrDefault(2) ?? "").Trim(' ');
+							var soundData = new SoundDataList();
+							soundData.RunMode = 0;
+							if (lineitem[0].Trim() == "完全") soundData.RunMode = 1;
+							if (lineitem[0].Trim() == "一部") soundData.RunMode = 2;
+							soundData.Keyword = lineitem[1];
+							soundData.Schene = (line.Replace("\"", "").Split(',').ElementAtOrDefault(2) ?? "").Trim(' ');
 							// A non-numeric delay leaves Latency at 0, meaning no wait.
-							int.TryParse(lineitem[3], out exdata.Latency);
-							exdata.ReplaceMode = 0;
-							if (lineitem[4].Trim() == "1") exdata.ReplaceMode = 1;
-							if (lineitem[4].Trim() == "2") exdata.ReplaceMode = 2;
-							exdata.ReplaceKeyword = lineitem[5];
-							soundDataList.Add(exdata);
+							int.TryParse(lineitem[3], out soundData.Latency);
+							soundData.ReplaceMode = 0;
+							if (lineitem[4].Trim() == "1") soundData.ReplaceMode = 1;
+							if (lineitem[4].Trim() == "2") soundData.ReplaceMode = 2;
+							soundData.ReplaceKeyword = lineitem[5];
+							soundDataList.Add(soundData);
 						}
 					}
 				}
@@ -113,20 +113,20 @@ namespace OBSPlugin
 				//音声テーブル順次検索
 				try
 				{
-					foreach (var filabat in soundDataList)
+					foreach (var soundData in soundDataList)
 					{
-						if (filabat.RunMode == 0) continue;
+						if (soundData.RunMode == 0) continue;
 						// Mode 1 needs the whole text to equal the trimmed keyword; mode 2 needs
 						// the keyword anywhere in it. An empty mode-2 keyword matches every text.
-						if (filabat.RunMode == 1 && resultText == filabat.Keyword.TrimStart().TrimEnd() || filabat.RunMode == 2 && resultText.IndexOf(filabat.Keyword) >= 0)
+						if (soundData.RunMode == 1 && resultText == soundData.Keyword.TrimStart().TrimEnd() || soundData.RunMode == 2 && resultText.IndexOf(soundData.Keyword) >= 0)
 						{
 							//シーン切替
 							try
 							{
 								// A negative latency waits before switching; a positive one waits
 								// after it.
-								if (filabat.Latency < 0) Thread.Sleep(-filabat.Latency); //遅延
-								_obs.SetCurrentScene(filabat.Schene);
+								if (soundData.Latency < 0) Thread.Sleep(-soundData.Latency); //遅延
+								_obs.SetCurrentScene(soundData.Schene);
 							}
 							catch //キーワード検索終了
 							{
@@ -134,11 +134,11 @@ namespace OBSPlugin
 								// unchanged.
 								break;
 							}
-							if (filabat.Latency > 0) Thread.Sleep(filabat.Latency); //遅延
+							if (soundData.Latency > 0) Thread.Sleep(soundData.Latency); //遅延
 							//終了判定
-							if (filabat.ReplaceMode <= 0) break;
-							if (filabat.ReplaceMode == 1) resultText = filabat.ReplaceKeyword; //属性変更
-							if (filabat.ReplaceMode == 2) {
+							if (soundData.ReplaceMode <= 0) break;
+							if (soundData.ReplaceMode == 1) resultText = soundData.ReplaceKeyword; //属性変更
+							if (soundData.ReplaceMode == 2) {
 								resultText = "";
 							}
 							break;
