@@ -77,7 +77,7 @@ namespace OBSPlugin
 							if (lineitem[0].Trim() == "完全") soundData.RunMode = 1;
 							if (lineitem[0].Trim() == "一部") soundData.RunMode = 2;
 							soundData.Keyword = lineitem[1];
-							soundData.Schene = (line.Replace("\"", "").Split(',').ElementAtOrDefault(2) ?? "").Trim(' ');
+							soundData.Scene = (line.Replace("\"", "").Split(',').ElementAtOrDefault(2) ?? "").Trim(' ');
 							// A non-numeric delay leaves Latency at 0, meaning no wait.
 							int.TryParse(lineitem[3], out soundData.Latency);
 							soundData.ReplaceMode = 0;
@@ -126,7 +126,7 @@ namespace OBSPlugin
 								// A negative latency waits before switching; a positive one waits
 								// after it.
 								if (soundData.Latency < 0) Thread.Sleep(-soundData.Latency); //遅延
-								_obs.SetCurrentScene(soundData.Schene);
+								_obs.SetCurrentScene(soundData.Scene);
 							}
 							catch //キーワード検索終了
 							{

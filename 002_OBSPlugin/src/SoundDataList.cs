@@ -7,7 +7,7 @@ namespace OBSPlugin
 	{
 		public int RunMode { get; set; }		// 0:無効 1:完全一致 2:部分一致
 		public string Keyword { get; set; }		// 発声内容
-		public string Schene { get; set; }		// シーン名
+		public string Scene { get; set; }		// シーン名
 		/// <summary>
 		/// Milliseconds; negative values wait before the scene switch, positive ones after it.
 		/// </summary>
