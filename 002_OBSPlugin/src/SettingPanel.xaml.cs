@@ -55,7 +55,7 @@ namespace OBSPlugin
 		/// Runs on each change of the password, so the password is saved as typed; the new value is
 		/// used only when a connection is next attempted.
 		/// </summary>
-		private void OBSPass_TextInput(object sender, RoutedEventArgs e)
+		private void OBSPass_PasswordChanged(object sender, RoutedEventArgs e)
 		{
 			Properties.Settings.Default.OBSPass = OBSPass.Password;
 			Properties.Settings.Default.CSVLoaded = false;
