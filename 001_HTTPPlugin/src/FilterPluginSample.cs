@@ -177,7 +177,7 @@ namespace HTTPPlugin
                                             // Blocks the recognition call until the headers and
                                             // then the body arrive.
                                             HttpResponseMessage res = netclient.SendAsync(hreq, HttpCompletionOption.ResponseHeadersRead).GetAwaiter().GetResult();
-                                            string strBody = res.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+                                            res.Content.ReadAsStringAsync().GetAwaiter().GetResult();
                                         }
 
                                     }
